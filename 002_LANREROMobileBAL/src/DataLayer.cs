@@ -18,7 +18,7 @@ namespace LANRERO.Mobile.BAL
         {
             // Both constructors build the data source path from the application directory; the
             // database file must sit beside the executable.
-            string dbpath = CalbeRa.DefaultConfigurationSystem.ApplicationDirectory();
+            string dbpath = ZPMobile.DefaultConfigurationSystem.ApplicationDirectory();
             string connectionDetails = string.Format("Data Source={0}\\Product.sdf",  dbpath);
             db = new SqlDatabase(connectionDetails);
             // Opens the connection once at construction so a missing or unreadable database file
@@ -32,7 +32,7 @@ namespace LANRERO.Mobile.BAL
         /// </summary>
         public DataLayer()
         {
-            string dbpath = CalbeRa.DefaultConfigurationSystem.ApplicationDirectory();
+            string dbpath = ZPMobile.DefaultConfigurationSystem.ApplicationDirectory();
             string connectionDetails = string.Format("Data Source={0}\\barcodedb.sdf;Password=YOUR_DB_PASSWORD;Encrypt Database=True",  dbpath);
             db = new SqlDatabase(connectionDetails);
             db.GetConnection(); 

@@ -255,7 +255,7 @@ namespace LANRERO.Mobile.Client
             }
             // The build string is always appended, whether the text came from the file or the
             // default.
-            versionStr += "\r\n" + ZPMobile.AppVersion.GetVersionBuildString();
+            versionStr += "\r\n" + Utility.GetVersionBuildString(typeof(MainView).Assembly.GetName().Version);
             MessageBox.Show(versionStr, "关于",
                  MessageBoxButtons.OK, MessageBoxIcon.Information, MessageBoxDefaultButton.Button1);
         }
@@ -405,7 +405,7 @@ namespace LANRERO.Mobile.Client
         /// </summary>
         private void OutSheetScan()
         {
-            Cache.Instance.SheetType = SheetType.OutBox;
+            Cache.Instance.SheetType = SheetType.OutSheet;
             // For example, FuncString "出库扫描" and UserID "U01" give the title "出库扫描  U01", with two
             // spaces between them.
             this.ParentForm.lbTitle.Text = string.Format("{0}  {1}", Cache.Instance.FuncString, Cache.Instance.UserID);
@@ -416,7 +416,7 @@ namespace LANRERO.Mobile.Client
         /// </summary>
         private void InSheetScan()
         {
-            Cache.Instance.SheetType = SheetType.OutBox;
+            Cache.Instance.SheetType = SheetType.OutSheet;
             this.ParentForm.lbTitle.Text = string.Format("{0}  {1}", Cache.Instance.FuncString, Cache.Instance.UserID);
             this.ParentForm.LoadView(this, typeof(InSheetScanView));
         }
@@ -428,7 +428,7 @@ namespace LANRERO.Mobile.Client
         {
             // The sheet type is set before the view loads, so SheetIDView is opened for packing
             // here and for outbound from OutSheetScan.
-            Cache.Instance.SheetType = SheetType.PutBox;
+            Cache.Instance.SheetType = SheetType.BoxSheet;
             this.ParentForm.lbTitle.Text = string.Format("{0}  {1}", Cache.Instance.FuncString, Cache.Instance.UserID);
             this.ParentForm.LoadView(this, typeof(SheetIDView));  
         }
