@@ -24,8 +24,9 @@ namespace LANRERO.Mobile.Entity
         public string Lot;
         public decimal ActQty;
         /// <summary>
-        /// An auto-property, not a field, so FileHelpers does not map it as a column.
+        /// Hidden, so FileHelpers does not map this auto-property as a column.
         /// </summary>
+        [FieldHidden]
         public string Warehouse { get; set; }
         public string F6;
         public string OrderSheetID;

@@ -11,9 +11,13 @@ namespace LANRERO.Mobile.Client.Sys
     [WebServiceBinding(Name = "CSharpWSSoap", Namespace = "http://tempuri.org/")]
     public class CSharpWS : SoapHttpClientProtocol
     {
+        // Read before the base class is built: under Mono that swaps in the web configuration,
+        // after which the program's appSettings are no longer seen.
+        private readonly string settingUrl = ConfigurationManager.AppSettings["WSUrl"];
+
         public CSharpWS()
         {
-            this.Url = ConfigurationManager.AppSettings["WSUrl"];
+            this.Url = settingUrl;
         }
 
         [SoapDocumentMethod("http://tempuri.org/WSService", RequestNamespace = "http://tempuri.org/", ResponseNamespace = "http://tempuri.org/", Use = SoapBindingUse.Literal, ParameterStyle = SoapParameterStyle.Wrapped)]
