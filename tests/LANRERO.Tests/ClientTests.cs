@@ -161,6 +161,13 @@ namespace LANRERO.Tests
         }
 
         [Fact]
+        public void ExitEndsTheProgram()
+        {
+            Menu("Exit");
+            Assert.True(form.IsDisposed);
+        }
+
+        [Fact]
         public void BuildStringReadsBuildAndRevisionAsTime()
         {
             Assert.Equal("v1.0(Build:00010212)", Utility.GetVersionBuildString(new Version(1, 0, 1, 21600)));

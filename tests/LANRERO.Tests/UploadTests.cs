@@ -16,7 +16,7 @@ namespace LANRERO.Tests
     public class UploadTests
     {
         [Fact]
-        public void BoxRecordsUploadAndArriveAtTheServer()
+        public void RecordsUploadAndArriveAtTheServer()
         {
             Database.Reset();
             string kept = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "upload_1001.txt");
@@ -37,6 +37,11 @@ namespace LANRERO.Tests
                 Assert.Equal(2, lines.Length);
                 Assert.Contains("\"Barcode\":\"A2\"", string.Join("\n", lines));
 
+                using (OutSheetOpration bll = new OutSheetOpration())
+                {
+                    bll.Add(new OutSheet { SheetID = "S1", ProductID = "P1", Qty = 2 });
+                    Assert.Equal("收到1条数据", UploadHelper.UploadServer("1003", bll.GetListSheet()).ErrorInfo.Description);
+                }
                 ReceivePack refused = UploadHelper.UploadServer("1003", "no rows");
                 Assert.False(refused.ErrorInfo.Sucess);
             }

@@ -43,7 +43,7 @@ namespace LANRERO.Mobile.Client
                 row.LocationID = this.txtSheetID.Text.Trim();
                 row.UserCode = Cache.Instance.UserID;
                 bll.Add(row);
-                Show(string.Format("{0} 数量: {1}", barcode, bll.GetInsheet(barcode).Qty));
+                ShowStatus(string.Format("{0} 数量: {1}", barcode, bll.GetInsheet(barcode).Qty));
             }
         }
     }

@@ -152,11 +152,11 @@ namespace LANRERO.Mobile.Client
         {
             if (Refused(box, emptyMessage))
                 return;
-            Show(prompt);
+            ShowStatus(prompt);
             next.Focus();
         }
 
-        protected void Show(string message)
+        protected void ShowStatus(string message)
         {
             this.lbStatus.ForeColor = Color.Black;
             this.lbStatus.Text = message;
@@ -172,7 +172,7 @@ namespace LANRERO.Mobile.Client
         /// <summary>
         /// With 是否限定条码位数 on, a barcode must have ProductBarcodeLength characters.
         /// </summary>
-        internal static string CheckBarcodeLength(string barcode)
+        private static string CheckBarcodeLength(string barcode)
         {
             if (Cache.Instance.IsCheckBarcodeLength && barcode.Length != Cache.Instance.ProductBarcodeLength)
                 return string.Format("条码位数错误: {0} 为{1}位, 应为{2}位", barcode, barcode.Length, Cache.Instance.ProductBarcodeLength);
@@ -209,7 +209,7 @@ namespace LANRERO.Mobile.Client
                     row.BoxBarcode = box;
                     row.UserName = Cache.Instance.UserID;
                     bll.Add(row);
-                    Show(string.Format("{0} 装入箱 {1}: {2}/{3}", barcode, box, ++count, Cache.Instance.BoxQty));
+                    ShowStatus(string.Format("{0} 装入箱 {1}: {2}/{3}", barcode, box, ++count, Cache.Instance.BoxQty));
                     if (count < Cache.Instance.BoxQty)
                         return;
                 }
@@ -239,7 +239,7 @@ namespace LANRERO.Mobile.Client
                 row.Qty = 1;
                 row.UserCode = Cache.Instance.UserID;
                 bll.Add(row);
-                Show(string.Format("{0} 数量: {1}", barcode, bll.GetOutSheet(sheetID, barcode).Qty));
+                ShowStatus(string.Format("{0} 数量: {1}", barcode, bll.GetOutSheet(sheetID, barcode).Qty));
             }
         }
     }
