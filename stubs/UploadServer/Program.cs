@@ -29,7 +29,7 @@ namespace UploadServer
         /// <summary>
         /// Listens at url and answers each request on a background thread.
         /// </summary>
-        public static HttpListener Start(string url)
+        private static HttpListener Start(string url)
         {
             HttpListener listener = new HttpListener();
             listener.Prefixes.Add(new Uri(url).GetLeftPart(UriPartial.Authority) + "/");

@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Net;
 using JSONHelper;
@@ -21,7 +22,8 @@ namespace LANRERO.Tests
             Database.Reset();
             string kept = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "upload_1001.txt");
             File.Delete(kept);
-            HttpListener server = UploadServer.Program.Start(Cache.Instance.WS.Url);
+            Process server = Process.Start(new ProcessStartInfo(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "UploadServer.exe")) { UseShellExecute = false, RedirectStandardOutput = true });
+            server.StandardOutput.ReadLine();
             try
             {
                 using (PackBarcode bll = new PackBarcode())
@@ -47,7 +49,8 @@ namespace LANRERO.Tests
             }
             finally
             {
-                server.Close();
+                server.Kill();
+                server.WaitForExit();
             }
             Assert.ThrowsAny<WebException>(() => UploadHelper.UploadServer("1001", new BoxRecord[0]));
         }
