@@ -28,10 +28,13 @@ namespace Microsoft.Practices.Mobile.DataAccess
 
         public DbParameter CreateParameter(string name, object value)
         {
-            DbParameter parameter = new SqlCeCommand().CreateParameter();
-            parameter.ParameterName = name;
-            parameter.Value = value ?? DBNull.Value;
-            return parameter;
+            using (SqlCeCommand command = new SqlCeCommand())
+            {
+                DbParameter parameter = command.CreateParameter();
+                parameter.ParameterName = name;
+                parameter.Value = value ?? DBNull.Value;
+                return parameter;
+            }
         }
 
         private DbCommand Prepare(DbCommand command, DbParameter[] parameters)

@@ -91,8 +91,7 @@ namespace UploadServer
                 StringBuilder lines = new StringBuilder();
                 foreach (object row in rows)
                     lines.AppendLine(JsonConvert.SerializeObject(row));
-                lock (typeof(Program))
-                    File.AppendAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "upload_" + tradeCode + ".txt"), lines.ToString());
+                File.AppendAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "upload_" + tradeCode + ".txt"), lines.ToString());
                 return new SendPack("000", true, string.Format("收到{0}条数据", rows.Count)).GetPackMsgString("0000", tradeCode);
             }
             catch (Exception ex)
