@@ -37,8 +37,8 @@ namespace JSONHelper
             // anything shorter cannot hold a trade code.
             if(string.IsNullOrEmpty(_packString) || _packString.Length<24)
             {
-                // A non-numeric header makes int.Parse throw FormatException before this length
-                // check is reached.
+                // A non-numeric header passes this length check and makes int.Parse below throw
+                // FormatException.
                 throw new ArgumentException("参数异常:(packString)");
             }
             //包头
@@ -55,7 +55,7 @@ namespace JSONHelper
             //接受包的业务内容
             string msgInfo = _packString.Substring(24);
             //包对象
-            _packInfo = new PackInfo(tradeCode, msgInfo);
+            _packInfo = new PackInfo(_packString.Substring(8, 4), _packString.Substring(12, 4), _packString.Substring(16, 4), tradeCode, msgInfo);
             //如果是返回的对象
             if(tradeCode=="0000")
             {
