@@ -1,7 +1,7 @@
-// Stand-in for the scan engine's native driver behind MotoSDL.SDLScanner: one attached scanner,
-// a decode session that reads the barcode put in front of it with Present, a parameter table,
-// blank image frames in snapshot and video mode. Events come from a worker thread, as the
-// engine's do.
+// Stand-in for the scan engine's native driver behind MotoSDL.SDLScanner: two attached scanners,
+// one connected at a time, a decode session that reads the barcode put in front of it with
+// Present, a parameter table, blank image frames in snapshot and video mode. Events come from a
+// worker thread, as the engine's do.
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
@@ -29,19 +29,19 @@ namespace MotoSDL
         public static event EventHandler onGeneralEvent;
 
         private const uint DecodeEvent = 0x40, DecodeErrorEvent = 0x80;
-        private static readonly IntPtr scanner = new IntPtr(1);
+        private const uint ScannerCount = 2;
         private static readonly object sync = new object();
-        private static bool connected;
+        private static IntPtr connected;
         private static SDL_MODE mode;
         private static uint eventFlags, errorCode;
         private static byte[] presented;
         private static SDL_IO_SetBuffer_s decodeBuffer, imageBuffer;
         private static Dictionary<int, byte[]> parameters = DefaultTable();
 
-        // Trigger mode (138) and snapshot preview (324), one byte each.
+        // Trigger mode (138) and snapshot preview (324), one byte each; 1000, four bytes.
         private static Dictionary<int, byte[]> DefaultTable()
         {
-            return new Dictionary<int, byte[]> { { 138, new byte[] { 0 } }, { 324, new byte[] { 0 } } };
+            return new Dictionary<int, byte[]> { { 138, new byte[] { 0 } }, { 324, new byte[] { 0 } }, { 1000, new byte[4] } };
         }
 
         /// <summary>
@@ -52,22 +52,27 @@ namespace MotoSDL
             lock (sync) presented = Encoding.ASCII.GetBytes(barcode);
         }
 
-        public static bool GetMaxScanners(ref uint count) { count = 1; return true; }
+        public static bool GetMaxScanners(ref uint count) { count = ScannerCount; return true; }
 
+        /// <summary>
+        /// The scanners' handles are 1 and 2.
+        /// </summary>
         public static bool GetScannerList(ref IntPtr[] list, ref uint count)
         {
-            if (count < 1) return false;
-            list[0] = scanner;
-            count = 1;
-            return true;
+            count = Math.Min(count, ScannerCount);
+            for (int i = 0; i < count; i++)
+                list[i] = new IntPtr(i + 1);
+            return count > 0;
         }
 
         public static bool Connect(IntPtr handle)
         {
             lock (sync)
             {
-                if (handle != scanner || connected) return false;
-                return connected = true;
+                long id = handle.ToInt64();
+                if (id < 1 || id > ScannerCount || connected != IntPtr.Zero) return false;
+                connected = handle;
+                return true;
             }
         }
 
@@ -75,22 +80,21 @@ namespace MotoSDL
         {
             lock (sync)
             {
-                bool was = connected && handle == scanner;
-                connected = false;
-                return was;
+                if (!Ready(handle)) return false;
+                connected = IntPtr.Zero;
+                return true;
             }
         }
 
         /// <summary>
-        /// Unloading the driver drops its callbacks and its state.
+        /// Unloading the driver drops its state; handlers added to the events above stay until
+        /// their owner removes them.
         /// </summary>
         public static void Unload()
         {
             lock (sync)
             {
-                onImageReady = null;
-                onGeneralEvent = null;
-                connected = false;
+                connected = IntPtr.Zero;
                 mode = SDL_MODE.SDL_MODE_DECODE;
                 eventFlags = errorCode = 0;
                 presented = null;
@@ -99,7 +103,7 @@ namespace MotoSDL
             }
         }
 
-        private static bool Ready(IntPtr handle) { return connected && handle == scanner; }
+        private static bool Ready(IntPtr handle) { return connected != IntPtr.Zero && handle == connected; }
 
         public static bool GetScanMode(IntPtr handle, ref SDL_MODE current)
         {

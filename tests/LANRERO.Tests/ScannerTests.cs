@@ -61,12 +61,41 @@ namespace LANRERO.Tests
             Assert.Equal(7, scanner.GetParam(138));
             Assert.True(scanner.IsHandsFree());
             Assert.False(scanner.SetParam(138, 0x1FF));
+            Assert.Equal(4, scanner.GetParamLength(1000));
+            Assert.True(scanner.SetParam(1000, 0x12345678));
+            Assert.Equal(0x12345678, scanner.GetParam(1000));
 
             Assert.False(scanner.SetParam(9999, 1));
             Assert.Equal(-1, scanner.GetParam(9999));
 
             Assert.True(scanner.DefaultParameters());
             Assert.Equal(0, scanner.GetParam(138));
+        }
+
+        [Fact]
+        public void EachScannerIsClaimedByItsOwnHandleAndAReleasedOneHearsNoMore()
+        {
+            scanner.Release();
+            List<SDLScanner> attached = new List<SDLScanner>();
+            foreach (SDLScanner found in SDLScanner.AttachedScanners)
+                attached.Add(found);
+            using (SDLScanner second = attached[1])
+            {
+                Assert.True(second.Claim());
+                Assert.Equal("SDL00000002", second.SerialNumber);
+            }
+
+            using (SDLScanner again = attached[0])
+            using (ManualResetEvent decoded = new ManualResetEvent(false))
+            {
+                Assert.True(again.Claim());
+                again.Decoded += delegate (object sender, EventArgs e) { decoded.Set(); };
+                again.DecodeMode();
+                SDL_DRV.Present("6901234567892");
+                again.Trigger = true;
+                Assert.True(decoded.WaitOne(5000));
+                lock (delivered) Assert.Empty(delivered);
+            }
         }
 
         [Fact]

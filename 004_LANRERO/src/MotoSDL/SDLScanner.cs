@@ -69,7 +69,6 @@ namespace MotoSDL
             public IEnumerator GetEnumerator()
             {
                 // Local Variables
-                SDL_DRV.SDL_STAT Stat = new SDL_DRV.SDL_STAT();
                 uint MaxScanners = 0;
                 uint Status = 0;
                 lock (SDLScanner.dllLock)
@@ -98,13 +97,17 @@ namespace MotoSDL
                             Console.WriteLine("Claim: SDL_GetScannerList->dwResult=\t{0,2}", dwResult);
                         if (SDLScanner.writeFlag)
                             Console.WriteLine("Claim: SDL_GetScannerList->hScanners[0]=\t{0,2}", hScanners[0]);
-                        if (Stat != SDL_DRV.SDL_STAT.SDL_STAT_SUCCESS)
+                        if (!dwResult)
+                        {
+                            Status = 0;
                             MessageBox.Show("No scan engine found", "Error", MessageBoxButtons.OK, MessageBoxIcon.Information,
                                 MessageBoxDefaultButton.Button1);
+                        }
                     }
                 }
 
-                // With no scanners Status stays 0 and the enumeration is empty after the message.
+                // With no scanners, or a failed list, Status is 0 and the enumeration is empty after
+                // the message.
                 for (int i = 0; i < Status; i++)
                     yield return new SDLScanner(hScanners[i], i + 1);
             }
@@ -182,8 +185,6 @@ namespace MotoSDL
             if (!isValid)
                 return false;
             // Attempt to claim the scanner
-            handle = ScannerCollection.hScanners[0];
-
             lock (dllLock)
             {
                 fResult = SDL_DRV.Connect(handle);
@@ -246,6 +247,8 @@ namespace MotoSDL
             {
                 lock (dllLock)
                 {
+                    SDL_DRV.onImageReady -= new EventHandler(SDL_DRV_ImageReady);
+                    SDL_DRV.onGeneralEvent -= new EventHandler(SDL_DRV_GeneralEvent);
                     fResult = SDL_DRV.Disconnect(handle);
                     if (writeFlag)
                         Console.WriteLine("Release: SDL_Disconnect->Status=\t{0,2}", fResult);
@@ -395,17 +398,19 @@ namespace MotoSDL
                             if (writeFlag) Console.WriteLine("Wrapper Thread->DecodeCallback Length=\t{0,2}", rbuff.udwLen);
                             if (writeFlag) Console.WriteLine("Wrapper Thread->DecodeCallback Status=\t{0,2}", rbuff.udwStatus);
                             nbytes = (int)rbuff.udwLen;
-                            // A zero length returns before the error, mode-change and motion bits
-                            // below are looked at, so those events are dropped for this call.
+                            // A zero length is ignored: handlers get no DecodeData for it, and the
+                            // error, mode-change and motion bits below are still handled.
                             if (nbytes <= 0)
                             {
                                 if (writeFlag) Console.WriteLine("Wrapper Thread->DecodeCallback ERROR ignoring bad len or null ptr");
-                                return;
                             }
-                            if (writeFlag) Console.WriteLine("In Decode Callback...");
-                            // The copy trusts udwLen; decodeBuffer is 4096 bytes, so a longer
-                            // length throws here.
-                            Marshal.Copy(rbuff.pBuf, decodeBuffer, 0, nbytes);
+                            else
+                            {
+                                if (writeFlag) Console.WriteLine("In Decode Callback...");
+                                // The copy trusts udwLen; decodeBuffer is 4096 bytes, so a longer
+                                // length throws here.
+                                Marshal.Copy(rbuff.pBuf, decodeBuffer, 0, nbytes);
+                            }
 
                         }
                         else if ((mask & 0x80u) != 0)
@@ -415,7 +420,7 @@ namespace MotoSDL
                             if (writeFlag) Console.WriteLine("In Decode Callback...");
                         }
 
-                        if (decodedHandler != null)
+                        if (decodedHandler != null && (!fResult || nbytes > 0))
                             decodedHandler(this, new DecodeData(decodeBuffer, nbytes));
                     } //Decode Success & SDL_EVENT_DECODE_ERROR
                 }
@@ -545,7 +550,7 @@ namespace MotoSDL
             }
 
             bool retVal = false;
-            byte[] pbuf = new byte[8];
+            byte[] pbuf = new byte[9];
 
             // Copy the paramnum to the first four bytes
             pbuf[0] = (byte)paramNum;
@@ -556,12 +561,11 @@ namespace MotoSDL
             // copy the length of the parameter to the fifth byte (is this size of, but expressed in bytes?)
             pbuf[4] = (byte)len;
 
-            // Fill in the second and third bytes
-            // This is the nicest way I can think of to accomplish this.
-            // We don't know if this is a 2 or 4 byte parameter, so we'll
-            // simply send it in the 2nd and 3rd byte to be on the safe side
+            // Fill in the value bytes, low byte first; only the first len of them are sent
             pbuf[5] = (byte)paramVal;
             pbuf[6] = (byte)(paramVal >> 8);
+            pbuf[7] = (byte)(paramVal >> 16);
+            pbuf[8] = (byte)(paramVal >> 24);
 
             lock (dllLock)
             {
@@ -575,8 +579,8 @@ namespace MotoSDL
                 if (writeFlag) Console.WriteLine("SetParam: SDL_SetParameters->Status=\t{0,2}", fResult);
             }
 
-            // The write is confirmed by reading back; a value above 0xFFFF, or above 0xFF for a
-            // 1-byte parameter, never matches, so the call reports false.
+            // The write is confirmed by reading back; a value above 0xFF for a 1-byte parameter,
+            // or above 0xFFFF for a 2-byte one, never matches, so the call reports false.
             if (!fResult || GetParam(paramNum) != paramVal)
             {
                 retVal = false;
@@ -595,8 +599,8 @@ namespace MotoSDL
 
             // The first fourbytes is where we put the parameter we want
             int[] iPara = new int[2];
-            // This is what gets returned
-            byte[] iBuff = new byte[8];
+            // This is what gets returned: id, length and up to four value bytes
+            byte[] iBuff = new byte[9];
             iPara[0] = paramId;
 
             lock (dllLock)
@@ -624,6 +628,8 @@ namespace MotoSDL
             int value = iBuff[5];
             if (iBuff[4] == 2)
                 value = value | (iBuff[6] << 8);
+            else if (iBuff[4] == 4)
+                value = value | (iBuff[6] << 8) | (iBuff[7] << 16) | (iBuff[8] << 24);
 
             return value;
 
@@ -649,7 +655,7 @@ namespace MotoSDL
                 throw new ScannerInvalidException();
 
             int[] iPara = new int[2];
-            byte[] iBuff = new byte[8];
+            byte[] iBuff = new byte[9];
             iPara[0] = paramId;
 
             lock (SDLScanner.dllLock)
