@@ -70,7 +70,7 @@ namespace MotoSDL
             {
                 // Local Variables
                 uint MaxScanners = 0;
-                uint Status = 0;
+                uint ScannerCount = 0;
                 lock (SDLScanner.dllLock)
                 {
                     if (!SDL_DRV.GetMaxScanners(ref MaxScanners))
@@ -88,10 +88,10 @@ namespace MotoSDL
                     else
                     {
                         hScanners = new IntPtr[MaxScanners];
-                        Status = MaxScanners;
-                        // Status goes in as the array capacity and comes back as the count found;
-                        // the loop below yields that many scanners.
-                        bool dwResult = SDL_DRV.GetScannerList(ref hScanners, ref Status);
+                        ScannerCount = MaxScanners;
+                        // ScannerCount goes in as the array capacity and comes back as the count
+                        // found; the loop below yields that many scanners.
+                        bool dwResult = SDL_DRV.GetScannerList(ref hScanners, ref ScannerCount);
 
                         if (SDLScanner.writeFlag)
                             Console.WriteLine("Claim: SDL_GetScannerList->dwResult=\t{0,2}", dwResult);
@@ -99,16 +99,16 @@ namespace MotoSDL
                             Console.WriteLine("Claim: SDL_GetScannerList->hScanners[0]=\t{0,2}", hScanners[0]);
                         if (!dwResult)
                         {
-                            Status = 0;
+                            ScannerCount = 0;
                             MessageBox.Show("No scan engine found", "Error", MessageBoxButtons.OK, MessageBoxIcon.Information,
                                 MessageBoxDefaultButton.Button1);
                         }
                     }
                 }
 
-                // With no scanners, or a failed list, Status is 0 and the enumeration is empty after
-                // the message.
-                for (int i = 0; i < Status; i++)
+                // With no scanners, or a failed list, ScannerCount is 0 and the enumeration is empty
+                // after the message.
+                for (int i = 0; i < ScannerCount; i++)
                     yield return new SDLScanner(hScanners[i], i + 1);
             }
 

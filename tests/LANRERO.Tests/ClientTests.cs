@@ -143,11 +143,11 @@ namespace LANRERO.Tests
             Cache.Instance.ProductBarcodeLength = 13;
             Menu("SetSystem");
             Assert.IsType<SystemSettingView>(form.CurrentView);
-            Assert.Equal(13m, Find<NumericUpDown>("numericUpDown1").Value);
+            Assert.Equal(13m, Find<NumericUpDown>("nudBarcodeLength").Value);
             Assert.False(Find<CheckBox>("cbQtyAdd").Checked);
 
             Find<CheckBox>("cbQtyAdd").Checked = true;
-            Find<NumericUpDown>("numericUpDown1").Value = 8;
+            Find<NumericUpDown>("nudBarcodeLength").Value = 8;
             Find<NumericUpDown>("nudBoxQty").Value = 6;
             typeof(SystemSettingView).GetMethod("btnOK_Click", BindingFlags.NonPublic | BindingFlags.Instance)
                 .Invoke(form.CurrentView, new object[] { null, EventArgs.Empty });

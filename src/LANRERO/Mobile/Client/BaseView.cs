@@ -18,7 +18,7 @@ namespace LANRERO.Mobile.Client
         /// <summary>
         /// The view that opened this one.
         /// </summary>
-        internal BaseView PreView { get; set; }
+        internal BaseView PreviousView { get; set; }
 
         /// <summary>
         /// Runs each time the view is shown.
@@ -32,9 +32,9 @@ namespace LANRERO.Mobile.Client
         /// </summary>
         protected virtual void Return()
         {
-            if (PreView == null)
+            if (PreviousView == null)
                 return;
-            this.ParentForm.ShowView(PreView);
+            this.ParentForm.ShowView(PreviousView);
             this.Dispose();
         }
 

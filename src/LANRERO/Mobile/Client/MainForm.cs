@@ -50,7 +50,7 @@ namespace LANRERO.Mobile.Client
         {
             BaseView view = (BaseView)Activator.CreateInstance(viewType);
             view.ParentForm = this;
-            view.PreView = from;
+            view.PreviousView = from;
             this.ShowView(view);
         }
 

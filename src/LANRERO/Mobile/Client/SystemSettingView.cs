@@ -9,13 +9,13 @@ namespace LANRERO.Mobile.Client {
 	/// </summary>
 	public class SystemSettingView : BaseView{
 		private System.ComponentModel.IContainer components;
-		private Panel panel2;
+		private Panel pnlSettings;
 		private Button btnOK;
 		private CheckBox cbQtyAdd;
 		private CheckBox cbIsUnique;
-		private NumericUpDown numericUpDown1;
+		private NumericUpDown nudBarcodeLength;
 		private CheckBox cbBarcodeLength;
-		private Label label1;
+		private Label lbBoxQty;
 		private NumericUpDown nudBoxQty;
 
 		public SystemSettingView() {
@@ -30,37 +30,37 @@ namespace LANRERO.Mobile.Client {
 		}
 
 		private void InitializeComponent() {
-			this.panel2 = new Panel();
-			this.numericUpDown1 = new NumericUpDown();
+			this.pnlSettings = new Panel();
+			this.nudBarcodeLength = new NumericUpDown();
 			this.cbBarcodeLength = new CheckBox();
 			this.cbQtyAdd = new CheckBox();
 			this.cbIsUnique = new CheckBox();
 			this.btnOK = new Button();
 			this.nudBoxQty = new NumericUpDown();
-			this.label1 = new Label();
-			this.panel2.SuspendLayout();
+			this.lbBoxQty = new Label();
+			this.pnlSettings.SuspendLayout();
 			this.SuspendLayout();
 
-			this.panel2.BackColor = Color.Transparent;
-			this.panel2.Controls.Add(this.label1);
-			this.panel2.Controls.Add(this.nudBoxQty);
-			this.panel2.Controls.Add(this.numericUpDown1);
-			this.panel2.Controls.Add(this.cbBarcodeLength);
-			this.panel2.Controls.Add(this.cbQtyAdd);
-			this.panel2.Controls.Add(this.cbIsUnique);
-			this.panel2.Dock = DockStyle.Top;
-			this.panel2.Location = new Point(0, 0);
-			this.panel2.Name = "panel2";
-			this.panel2.Size = new Size(240, 220);
+			this.pnlSettings.BackColor = Color.Transparent;
+			this.pnlSettings.Controls.Add(this.lbBoxQty);
+			this.pnlSettings.Controls.Add(this.nudBoxQty);
+			this.pnlSettings.Controls.Add(this.nudBarcodeLength);
+			this.pnlSettings.Controls.Add(this.cbBarcodeLength);
+			this.pnlSettings.Controls.Add(this.cbQtyAdd);
+			this.pnlSettings.Controls.Add(this.cbIsUnique);
+			this.pnlSettings.Dock = DockStyle.Top;
+			this.pnlSettings.Location = new Point(0, 0);
+			this.pnlSettings.Name = "pnlSettings";
+			this.pnlSettings.Size = new Size(240, 220);
 
-			this.numericUpDown1.Font = new Font("Tahoma", 14F, FontStyle.Regular);
-			this.numericUpDown1.Location = new Point(14, 108);
-			this.numericUpDown1.Maximum = new decimal(new int[] { 40, 0, 0, 0 });
-			this.numericUpDown1.Minimum = new decimal(new int[] { 1, 0, 0, 0 });
-			this.numericUpDown1.Name = "numericUpDown1";
-			this.numericUpDown1.Size = new Size(186, 30);
-			this.numericUpDown1.TabIndex = 4;
-			this.numericUpDown1.Value = new decimal(new int[] { 13, 0, 0, 0 });
+			this.nudBarcodeLength.Font = new Font("Tahoma", 14F, FontStyle.Regular);
+			this.nudBarcodeLength.Location = new Point(14, 108);
+			this.nudBarcodeLength.Maximum = new decimal(new int[] { 40, 0, 0, 0 });
+			this.nudBarcodeLength.Minimum = new decimal(new int[] { 1, 0, 0, 0 });
+			this.nudBarcodeLength.Name = "nudBarcodeLength";
+			this.nudBarcodeLength.Size = new Size(186, 30);
+			this.nudBarcodeLength.TabIndex = 4;
+			this.nudBarcodeLength.Value = new decimal(new int[] { 13, 0, 0, 0 });
 
 			this.cbBarcodeLength.Font = new Font("Tahoma", 14F, FontStyle.Regular);
 			this.cbBarcodeLength.Location = new Point(14, 75);
@@ -101,19 +101,19 @@ namespace LANRERO.Mobile.Client {
 			this.nudBoxQty.TabIndex = 5;
 			this.nudBoxQty.Value = new decimal(new int[] { 4, 0, 0, 0 });
 
-			this.label1.Font = new Font("Tahoma", 14F, FontStyle.Regular);
-			this.label1.Location = new Point(14, 146);
-			this.label1.Name = "label1";
-			this.label1.Size = new Size(100, 20);
-			this.label1.Text = "装箱数量";
+			this.lbBoxQty.Font = new Font("Tahoma", 14F, FontStyle.Regular);
+			this.lbBoxQty.Location = new Point(14, 146);
+			this.lbBoxQty.Name = "lbBoxQty";
+			this.lbBoxQty.Size = new Size(100, 20);
+			this.lbBoxQty.Text = "装箱数量";
 
 			this.AutoScaleDimensions = new SizeF(96F, 96F);
 			this.AutoScaleMode = AutoScaleMode.Dpi;
 			this.Controls.Add(this.btnOK);
-			this.Controls.Add(this.panel2);
+			this.Controls.Add(this.pnlSettings);
 			this.Name = "SystemSettingView";
 			this.Size = new Size(240, 270);
-			this.panel2.ResumeLayout(false);
+			this.pnlSettings.ResumeLayout(false);
 			this.ResumeLayout(false);
 		}
 
@@ -123,7 +123,7 @@ namespace LANRERO.Mobile.Client {
 			this.cbBarcodeLength.Checked = Cache.Instance.IsCheckBarcodeLength;
 			// Assigning Value outside the control's range throws ArgumentOutOfRangeException, so
 			// the cached barcode length must be 1 to 40 and the box quantity 1 to 200.
-			numericUpDown1.Value = Cache.Instance.ProductBarcodeLength;
+			nudBarcodeLength.Value = Cache.Instance.ProductBarcodeLength;
             nudBoxQty.Value = Cache.Instance.BoxQty;
 		}
 
@@ -131,7 +131,7 @@ namespace LANRERO.Mobile.Client {
             Cache.Instance.IsUnique = this.cbIsUnique.Checked;
 			Cache.Instance.QtyAdd = this.cbQtyAdd.Checked;
 			Cache.Instance.IsCheckBarcodeLength = this.cbBarcodeLength.Checked;
-			Cache.Instance.ProductBarcodeLength = (int)numericUpDown1.Value;
+			Cache.Instance.ProductBarcodeLength = (int)nudBarcodeLength.Value;
             Cache.Instance.BoxQty = (int)this.nudBoxQty.Value;
 			// All five values are written to the shared cache before returning, so the next screen
 			// reads the new settings.
