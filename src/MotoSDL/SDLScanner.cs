@@ -292,11 +292,9 @@ namespace MotoSDL
                 if (SDL_DRV.ReadImage(handle, ref imgDescriptor))
                 {
                     imageBytes = (int)imgDescriptor.udwActLength;
-                    IntPtr ireadbuff = new IntPtr();
-                    ireadbuff = imgDescriptor.pFrame;
                     if (writeFlag) Console.WriteLine("In Image Callback...");
                     // Copy image from unmanaged memory to managed memory
-                    Marshal.Copy(ireadbuff, dllBuffer, 0, imageBytes);
+                    Marshal.Copy(imgDescriptor.pFrame, dllBuffer, 0, imageBytes);
                     // Notify the client
                     if (haveImageHandler != null)
                     {
@@ -617,7 +615,7 @@ namespace MotoSDL
                 pp.Free(); bp.Free();
             }
             // What we got back should be the same as what we asked for; otherwise we failed
-            iPara[0] = ((int)iBuff[3] << 24) | ((int)iBuff[2] << 16) | ((int)iBuff[1] << 8) | ((int)iBuff[0]);
+            iPara[0] = (iBuff[3] << 24) | (iBuff[2] << 16) | (iBuff[1] << 8) | iBuff[0];
             if (iPara[0] != paramId)
             {
                 if (writeFlag) Console.WriteLine("GetParam: mismatch: paramId={0,2} != buf[0-3]={1,2}", paramId, iPara[0]);
@@ -672,14 +670,14 @@ namespace MotoSDL
                 pp.Free(); bp.Free();
             }
 
-            iPara[0] = ((int)iBuff[3] << 24) | ((int)iBuff[2] << 16) | ((int)iBuff[1] << 8) | ((int)iBuff[0]);
+            iPara[0] = (iBuff[3] << 24) | (iBuff[2] << 16) | (iBuff[1] << 8) | iBuff[0];
             if (iPara[0] != paramId)
             {
                 if (writeFlag) Console.WriteLine("GetParamlength: mismatch: paramId={0,2} != buf[0-3]={1,2}", paramId, iPara[0]);
                 return -1; // Error
             }
 
-            return (int)iBuff[4]; // this is in bytes--but the programming guide says it's an int!
+            return iBuff[4]; // this is in bytes--but the programming guide says it's an int!
         }
         #endregion
 

@@ -86,8 +86,7 @@ namespace LANRERO.Mobile.BAL
         /// </summary>
         public object GetSelectObject(string sql)
         {
-           object result = db.ExecuteScalar(sql, null);
-            return result;
+            return db.ExecuteScalar(sql, null);
         }
 
         /// <summary>

@@ -13,10 +13,9 @@ namespace LANRERO.Mobile.Client
             // midnight, so 2*Revision/86400 is the fraction of a day. Example: Build 1, Revision
             // 21600 gives 1.5 days, shown as "00010212".
             double n = version.Build + 2 * version.Revision / 86400d;
-            string d = String.Format("v{0}(Build:{1})",
+            return String.Format("v{0}(Build:{1})",
                 version.ToString(2),
                 new DateTime(2000, 1, 1).AddDays(n).ToString("yyMMddHH"));
-            return d;
         }
 
         /// <summary>

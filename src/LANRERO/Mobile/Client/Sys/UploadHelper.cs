@@ -17,9 +17,7 @@ namespace LANRERO.Mobile.Client.Sys
             string resultString = Cache.Instance.WS.WSService(sendString);
 
             //接包
-            ReceivePack receivepack = new ReceivePack(resultString);
-
-            return receivepack;
+            return new ReceivePack(resultString);
         }
         /// <summary>
         /// Same as the string overload, but any payload type is packed by SendPack.
@@ -34,9 +32,7 @@ namespace LANRERO.Mobile.Client.Sys
             string resultString = Cache.Instance.WS.WSService(sendString);
 
             //接包
-            ReceivePack receivepack = new ReceivePack(resultString);
-
-            return receivepack;
+            return new ReceivePack(resultString);
         }
     }
 }
