@@ -9,7 +9,7 @@ using Xunit;
 namespace LANRERO.Tests
 {
     /// <summary>
-    /// The client's jobs from its main form; menu actions are MainView's own handlers.
+    /// The client from its main form; menu actions are MainView's own handlers.
     /// </summary>
     public class ClientTests : IDisposable
     {

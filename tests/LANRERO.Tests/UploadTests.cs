@@ -12,7 +12,7 @@ using Xunit;
 namespace LANRERO.Tests
 {
     /// <summary>
-    /// The upload jobs through UploadHelper and the web-service client to the upload-server stand-in.
+    /// The uploads through UploadHelper and the web-service client to the upload-server stand-in.
     /// </summary>
     public class UploadTests
     {

@@ -4,7 +4,7 @@ using LANRERO.Mobile.Entity;
 namespace LANRERO.Mobile.Client
 {
     /// <summary>
-    /// 缓存: the settings and the current job, shared by all views.
+    /// 缓存: the settings and the current function, shared by all views.
     /// </summary>
     public class Cache
     {
